@@ -158,7 +158,7 @@ public class GirlsCache : MonoBehaviour {
 
         // Example: screenW 640 and gWidth 80 give (640 - 400) / 6 * 0.6 = 24. That puts the lane
         // centres at 112, 216, 320, 424 and 528.
-        float gap = (screenW - gWidth * numLine) / ((float)numLine + 1f) * 0.6f;
+        float gap = (screenW - gWidth * numLine) / (numLine + 1f) * 0.6f;
 
         //5列の　女の子のX座標を入れる配列
         girlsXPosArray = new float[] {
@@ -190,7 +190,7 @@ public class GirlsCache : MonoBehaviour {
                     break;
                 }
                 // Copies start off-screen and inactive, and inactive means free to spawn.
-                tk2dSpriteAnimator copiedGirl = Instantiate(spriteToCopy, new Vector3(-1000, -1000, 0), spriteToCopy.transform.rotation) as tk2dSpriteAnimator;
+                tk2dSpriteAnimator copiedGirl = Instantiate(spriteToCopy, new Vector3(-1000, -1000, 0), spriteToCopy.transform.rotation);
                 copiedGirl.gameObject.SetActive(false);
                 girlsArray[i, j] = copiedGirl;
             }
@@ -224,7 +224,7 @@ public class GirlsCache : MonoBehaviour {
                 default:
                 break;
             }
-            rareGirlList.Add(Instantiate(spriteToCopy, new Vector3(100f, 100, -2f), redGirl.gameObject.transform.rotation) as tk2dSpriteAnimator);
+            rareGirlList.Add(Instantiate(spriteToCopy, new Vector3(100f, 100, -2f), redGirl.gameObject.transform.rotation));
         }
 
         //レアな子はゲームスタート時には非表示
@@ -236,7 +236,7 @@ public class GirlsCache : MonoBehaviour {
 
         NumComboLabelCache = new tk2dTextMesh[ComboLabelStock];
         for (int i = 0; i < ComboLabelStock; i++) {
-            tk2dTextMesh copiedLabel = Instantiate(comboLabel, new Vector3(100f, 100f, 0), comboLabel.gameObject.transform.rotation) as tk2dTextMesh;
+            tk2dTextMesh copiedLabel = Instantiate(comboLabel, new Vector3(100f, 100f, 0), comboLabel.gameObject.transform.rotation);
             copiedLabel.gameObject.SetActive(false);
             NumComboLabelCache[i] = copiedLabel;
         }
@@ -848,7 +848,7 @@ public class GirlsCache : MonoBehaviour {
         float originalTime = time;
         while (time >= 0) {
             time -= Time.deltaTime;
-            label.color = Color.Lerp(new Color(label.color.r, label.color.g, label.color.b, 0f), new Color(label.color.r, label.color.g, label.color.b, 1f), (float)time / originalTime);
+            label.color = Color.Lerp(new Color(label.color.r, label.color.g, label.color.b, 0f), new Color(label.color.r, label.color.g, label.color.b, 1f), time / originalTime);
             yield return null;
         }
         label.gameObject.SetActive(false);
@@ -858,7 +858,7 @@ public class GirlsCache : MonoBehaviour {
     private void AppearPTC(Vector3 place, string tag, bool isRareGirl) {
         if (!isRareGirl) {
             //レアな女の子じゃなかったら
-            ParticleSystem ptc = Instantiate(RegPTCObj, new Vector3(place.x, place.y - girlH / 2 - 10, 1), RegPTCObj.transform.rotation) as ParticleSystem;
+            ParticleSystem ptc = Instantiate(RegPTCObj, new Vector3(place.x, place.y - girlH / 2 - 10, 1), RegPTCObj.transform.rotation);
 
             Color newColor = new Color(0f, 0f, 0f, 0f);
             // Any tag other than the three colours leaves the particles fully transparent black.
@@ -882,7 +882,7 @@ public class GirlsCache : MonoBehaviour {
             Destroy(ptc.gameObject, ptc.duration + 2);
         } else {
             //レアな女の子なら
-            ParticleSystem ptc = Instantiate(RarePTCObj, new Vector3(place.x, place.y - girlH / 2 - 10, 1), RarePTCObj.transform.rotation) as ParticleSystem;
+            ParticleSystem ptc = Instantiate(RarePTCObj, new Vector3(place.x, place.y - girlH / 2 - 10, 1), RarePTCObj.transform.rotation);
             Destroy(ptc.gameObject, ptc.duration + 2);
         }
     }
