@@ -382,13 +382,12 @@ public class GirlsCache : MonoBehaviour {
                 RaycastHit hit = new RaycastHit();
                 if (Physics.Raycast(ray, out hit)) {
                     //特定の女の子の配列を参照する
-                    tk2dSpriteAnimator[,] hitGirlsArray = GirlsArray;
-                    int iLength = hitGirlsArray.GetLength(0);
-                    int jLength = hitGirlsArray.GetLength(1);
+                    int iLength = girlsArray.GetLength(0);
+                    int jLength = girlsArray.GetLength(1);
 
                     for (int i = 0; i < iLength; i++) {
                         for (int j = 0; j < jLength; j++) {
-                            tk2dSpriteAnimator hitGirl = hitGirlsArray[i, j];
+                            tk2dSpriteAnimator hitGirl = girlsArray[i, j];
                             GirlMoveComp girlMoveComp = hitGirl.GetComponent<GirlMoveComp>();
                             if (hitGirl.gameObject.activeSelf && !girlMoveComp.Fading) {
                                 if (hitGirl.collider.transform == hit.transform) {
@@ -447,13 +446,12 @@ public class GirlsCache : MonoBehaviour {
     /// </summary>
     private void AllGirlBunishAndRecoveryTimeAndHole() {
         //特定の女の子の配列を参照する
-        tk2dSpriteAnimator[,] hitGirlsArray = GirlsArray;
-        int iLength = hitGirlsArray.GetLength(0);
-        int jLength = hitGirlsArray.GetLength(1);
+        int iLength = girlsArray.GetLength(0);
+        int jLength = girlsArray.GetLength(1);
 
         for (int i = 0; i < iLength; i++) {
             for (int j = 0; j < jLength; j++) {
-                tk2dSpriteAnimator hitGirl = hitGirlsArray[i, j];
+                tk2dSpriteAnimator hitGirl = girlsArray[i, j];
                 GirlMoveComp girlMoveComp = hitGirl.GetComponent<GirlMoveComp>();
                 if (hitGirl.gameObject.activeSelf && !girlMoveComp.Fading) {
                     //全員に対してピンクのハートをエフェクトさせる
@@ -483,7 +481,7 @@ public class GirlsCache : MonoBehaviour {
         float originalTime = time;
         float time2 = time;
         float time3 = time;
-        Color beforeColor = new Color(labels[0].color.r, labels[0].color.g, labels[0].color.b, labels[0].color.a);
+        Color beforeColor = labels[0].color;
 
         Color32 changeColor1 = new Color32(255, 150, 150, 255);
         Color32 changeColor2 = new Color32(140, 255, 160, 255);
@@ -495,7 +493,7 @@ public class GirlsCache : MonoBehaviour {
             while (time > 0) {
                 time -= Time.deltaTime;
                 foreach (tk2dTextMesh label in labels) {
-                    label.color = Color32.Lerp(new Color32(changeColor1.r, changeColor1.g, changeColor1.b, changeColor1.a), new Color(beforeColor.r, beforeColor.g, beforeColor.b, beforeColor.a), time / originalTime);
+                    label.color = Color32.Lerp(changeColor1, beforeColor, time / originalTime);
                 }
                 yield return null;
             }
@@ -504,7 +502,7 @@ public class GirlsCache : MonoBehaviour {
             while (time2 > 0) {
                 time2 -= Time.deltaTime;
                 foreach (tk2dTextMesh label in labels) {
-                    label.color = Color32.Lerp(new Color32(changeColor2.r, changeColor2.g, changeColor2.b, changeColor2.a), new Color32(changeColor1.r, changeColor1.g, changeColor1.b, changeColor1.a), time2 / originalTime);
+                    label.color = Color32.Lerp(changeColor2, changeColor1, time2 / originalTime);
                 }
                 yield return null;
             }
@@ -513,7 +511,7 @@ public class GirlsCache : MonoBehaviour {
             while (time3 > 0) {
                 time3 -= Time.deltaTime;
                 foreach (tk2dTextMesh label in labels) {
-                    label.color = Color32.Lerp(new Color32(changeColor3.r, changeColor3.g, changeColor3.b, changeColor3.a), new Color32(changeColor2.r, changeColor2.g, changeColor2.b, changeColor2.a), time3 / originalTime);
+                    label.color = Color32.Lerp(changeColor3, changeColor2, time3 / originalTime);
                 }
                 yield return null;
             }
@@ -690,13 +688,12 @@ public class GirlsCache : MonoBehaviour {
         }
 
         //特定の女の子の配列を参照する
-        tk2dSpriteAnimator[,] hitGirlsArray = GirlsArray;
-        int iLength = hitGirlsArray.GetLength(0);
-        int jLength = hitGirlsArray.GetLength(1);
+        int iLength = girlsArray.GetLength(0);
+        int jLength = girlsArray.GetLength(1);
 
         for (int i = 0; i < iLength; i++) {
             for (int j = 0; j < jLength; j++) {
-                tk2dSpriteAnimator hitGirl = hitGirlsArray[i, j];
+                tk2dSpriteAnimator hitGirl = girlsArray[i, j];
                 GirlMoveComp girlMoveComp = hitGirl.GetComponent<GirlMoveComp>();
                 girlMoveComp.Speed = nowSpeed;
             }
@@ -745,7 +742,6 @@ public class GirlsCache : MonoBehaviour {
                 string combos = numCombo.ToString();
                 numComboLabel.text = combos;
                 //位置設定
-                float comboLabelYPos = girlH * 1.2f;
                 Vector3 appearPoint = new Vector3(hitGirl.gameObject.transform.position.x, hitGirl.gameObject.transform.position.y + 5f, -4f);
                 numComboLabel.gameObject.transform.position = appearPoint;
                 //色設定
