@@ -115,8 +115,6 @@ public class GirlsCache : MonoBehaviour {
     //レアな女の子が出る確率（/100
     public float RareSpawnProbability;
 
-    private int iii;
-
     public ParticleSystem RegPTCObj;
     public ParticleSystem RarePTCObj;
 
@@ -693,14 +691,14 @@ public class GirlsCache : MonoBehaviour {
 
         for (int i = 0; i < iLength; i++) {
             for (int j = 0; j < jLength; j++) {
-                tk2dSpriteAnimator hitGirl = girlsArray[i, j];
-                GirlMoveComp girlMoveComp = hitGirl.GetComponent<GirlMoveComp>();
+                tk2dSpriteAnimator girl = girlsArray[i, j];
+                GirlMoveComp girlMoveComp = girl.GetComponent<GirlMoveComp>();
                 girlMoveComp.Speed = nowSpeed;
             }
         }
 
-        foreach (tk2dSpriteAnimator hitGirl in rareGirlList) {
-            GirlMoveComp girlMoveComp = hitGirl.GetComponent<GirlMoveComp>();
+        foreach (tk2dSpriteAnimator rareGirl in rareGirlList) {
+            GirlMoveComp girlMoveComp = rareGirl.GetComponent<GirlMoveComp>();
             girlMoveComp.Speed = nowSpeed;
         }
 
